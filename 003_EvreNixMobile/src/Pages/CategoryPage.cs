@@ -11,7 +11,7 @@ namespace EvreNix.Mobile.Pages
 	public class CategoryPage : ContentPage
 	{
 		readonly IProgramService _programService;
-		QuaretroListView _list;
+		ApwListView _list;
 		
 		int _headerHeight = 50;
 		Thickness _padding = new Thickness(20, 10);
@@ -49,7 +49,7 @@ namespace EvreNix.Mobile.Pages
 			ViewModel = new CategoryViewModel(_programService);
 
 			var logo = new Image { Source = ResourceService.Logo, HorizontalOptions = LayoutOptions.StartAndExpand };
-			var title = new QuaretroLabel(ResourceService.FontBold) { Text = ViewModel.Title, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center };
+			var title = new ApwLabel(ResourceService.FontBold) { Text = ViewModel.Title, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center };
 			title.SetBinding<CategoryViewModel>(Label.TextProperty, m => m.Title, BindingMode.OneWay, new ActionConverter(s => ((string)s).ToUpper()));
 			var menu = new Image { Source = ResourceService.Menu, HorizontalOptions = LayoutOptions.EndAndExpand };
 			// The platform-specific bottom padding is 3 on iOS and 0 elsewhere.
@@ -66,9 +66,9 @@ namespace EvreNix.Mobile.Pages
 			stack.Spacing = 0;
 			Content = stack;
 		}
-		QuaretroListView BuildList()
+		ApwListView BuildList()
 		{
-			_list = new QuaretroListView
+			_list = new ApwListView
 			{
 				HideSeparator = true,
 				VerticalOptions = LayoutOptions.FillAndExpand,
@@ -85,10 +85,10 @@ namespace EvreNix.Mobile.Pages
 
 					var header = new Label { BackgroundColor = _semiTransparentBgr };
 
-					var titleCategory = new QuaretroLabel(ResourceService.FontSmall);
+					var titleCategory = new ApwLabel(ResourceService.FontSmall);
 					titleCategory.SetBinding<QuoteViewModel>(Label.TextProperty, m => m.Author);
 
-					var titleNumber = new QuaretroLabel(ResourceService.FontBoldSmall);
+					var titleNumber = new ApwLabel(ResourceService.FontBoldSmall);
 					titleNumber.SetBinding<QuoteViewModel>(Label.TextProperty, m => m.Position);
 
 					var share = new Image { Source = ResourceService.ShareIcon };
@@ -97,32 +97,32 @@ namespace EvreNix.Mobile.Pages
 					shareRecognizer.SetBinding<QuoteViewModel>(TapGestureRecognizer.CommandProperty, m => m.ShareCommand);
 					shareCont.GestureRecognizers.Add(shareRecognizer);
 
-					var text = new QuaretroLabel { };
+					var text = new ApwLabel { };
 					text.SetBinding<QuoteViewModel>(Label.TextProperty, m => m.Text);
-					var tapOnText = new QuaretroLabel(ResourceService.FontBoldSmall) { Text = Resources.More, TextColor = ResourceService.TitleColor, HorizontalOptions = LayoutOptions.End };
+					var tapOnText = new ApwLabel(ResourceService.FontBoldSmall) { Text = Properties.Resources.More, TextColor = ResourceService.TitleColor, HorizontalOptions = LayoutOptions.End };
 					// Visibility flags are bound through .Result, which assumes their tasks have
 					// finished when the binding reads them.
 					tapOnText.SetBinding<QuoteViewModel>(IsVisibleProperty, m => m.IsShowMoreVisible.Result);
 
-					var title = new QuaretroLabel(ResourceService.FontTitle) { TextColor = ResourceService.TitleColor };
+					var title = new ApwLabel(ResourceService.FontTitle) { TextColor = ResourceService.TitleColor };
 					title.SetBinding<QuoteViewModel>(Label.TextProperty, m => m.Title);
 					title.SetBinding<QuoteViewModel>(IsVisibleProperty, m => m.IsTitleVisible.Result);
-					var description = new QuaretroLabel();
+					var description = new ApwLabel();
 					description.SetBinding<QuoteViewModel>(Label.TextProperty, m => m.Description);
 					description.SetBinding<QuoteViewModel>(IsVisibleProperty, m => m.IsDescriptionVisible.Result);
 					var titleDescrCont = new StackLayout { Padding = new Thickness(0, 8, 0, 0), Children = { title, description }, Spacing = 0 };
 					titleDescrCont.SetBinding<QuoteViewModel>(IsVisibleProperty, m => m.IsTitleAndDescrContainerVisible.Result);
 
-					var categoryOfQuote = new QuaretroLabel(ResourceService.FontBoldSmall) { TextColor = ResourceService.TitleColor };
+					var categoryOfQuote = new ApwLabel(ResourceService.FontBoldSmall) { TextColor = ResourceService.TitleColor };
 					categoryOfQuote.SetBinding<QuoteViewModel>(Label.TextProperty, m => m.CategoryTitle);
 					categoryOfQuote.SetBinding<QuoteViewModel>(IsVisibleProperty, m => m.IsCategoryTitleVisible.Result);
-					var categoryDescrOfQuote = new QuaretroLabel();
+					var categoryDescrOfQuote = new ApwLabel();
 					categoryDescrOfQuote.SetBinding<QuoteViewModel>(Label.TextProperty, m => m.CategoryDescription);
 					categoryDescrOfQuote.SetBinding<QuoteViewModel>(IsVisibleProperty, m => m.IsCategoryDescriptionVisible.Result);
 					var categoryOfQuoteCont = new StackLayout { Padding = new Thickness(0, 8, 0, 0), Children = { categoryOfQuote, categoryDescrOfQuote }, Spacing = 0 };
 					categoryOfQuoteCont.SetBinding<QuoteViewModel>(IsVisibleProperty, m => m.IsCategoryAndDescrContainerVisible.Result);
 
-					var tapOnTextClose = new QuaretroLabel(ResourceService.FontBoldSmall) { Text = Resources.Less, TextColor = ResourceService.TitleColor, HorizontalOptions = LayoutOptions.End };
+					var tapOnTextClose = new ApwLabel(ResourceService.FontBoldSmall) { Text = Properties.Resources.Less, TextColor = ResourceService.TitleColor, HorizontalOptions = LayoutOptions.End };
 					tapOnTextClose.SetBinding<QuoteViewModel>(IsVisibleProperty, m => m.IsShowLessVisible.Result);
 
 					// A zero-height filler that expands to take free space, pushing the text
@@ -156,7 +156,7 @@ namespace EvreNix.Mobile.Pages
 					// covers the top 50 units, author and position sit in two 20-unit rows, the
 					// share button takes the top-right 50x50 square and the text area fills the
 					// rest.
-					var cell = new QuaretroViewCell
+					var cell = new ApwViewCell
 					{
 						View = new AbsoluteLayout
 						{
@@ -172,7 +172,7 @@ namespace EvreNix.Mobile.Pages
 						},
 						Height = height
 					};
-					cell.SetBinding<QuoteViewModel>(QuaretroViewCell.IsCellExpandedProperty, m => m.IsCellExpanded);
+					cell.SetBinding<QuoteViewModel>(ApwViewCell.IsCellExpandedProperty, m => m.IsCellExpanded);
 					// On Android the content sits in a plain StackLayout, not a ScrollView, so
 					// expanded text would be clipped; this second recognizer resizes the cell in
 					// OnTextClicked. The TextCommand recognizer is also on the container, so both

@@ -36,11 +36,11 @@ namespace EvreNix.Mobile.Pages
                                     Padding = 30,
                                 },
 
-                            new ApwLabel(ResourceService.FontBold)	{ HorizontalOptions = LayoutOptions.Center,  Text = string.Format(Resources.Welcome, Settings.Name) },
+                            new ApwLabel(ResourceService.FontBold)	{ HorizontalOptions = LayoutOptions.Center,  Text = string.Format(Properties.Resources.Welcome, Settings.Name) },
 
-                            new ApwLabel	{ HorizontalOptions = LayoutOptions.Center,  Text = Resources.Notice1},
-                            new ApwLabel	{ HorizontalOptions = LayoutOptions.Center, Text = Resources.Notice2 },
-                            new ApwLabel	{ HorizontalOptions = LayoutOptions.Center, Text = Resources.Notice3 },
+                            new ApwLabel	{ HorizontalOptions = LayoutOptions.Center,  Text = Properties.Resources.Notice1},
+                            new ApwLabel	{ HorizontalOptions = LayoutOptions.Center, Text = Properties.Resources.Notice2 },
+                            new ApwLabel	{ HorizontalOptions = LayoutOptions.Center, Text = Properties.Resources.Notice3 },
 
                             new ApwLabel	{HorizontalOptions = LayoutOptions.Center, Text = Settings.StartDate.ToString("D")},
                         },

@@ -32,7 +32,7 @@ namespace EvreNix.Mobile.Pages
 
             _programService = programService;
 
-            Title = Resources.Chapters;
+            Title = Properties.Resources.Chapters;
             Icon = ResourceService.MenuIcon;
 
             ViewModel = new MenuViewModel(_programService);

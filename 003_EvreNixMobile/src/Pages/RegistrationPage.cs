@@ -35,7 +35,7 @@ namespace EvreNix.Mobile.Pages
             var logo = new Image { Source = ResourceService.LogoReg };
             logo.HorizontalOptions = LayoutOptions.Center;
 
-            var message = new ApwLabel(ResourceService.FontBold) { Text = _programService.IsLocal ? Resources.AreYouAMember : Resources.AboutYou.ToUpper() };
+            var message = new ApwLabel(ResourceService.FontBold) { Text = _programService.IsLocal ? Properties.Resources.AreYouAMember : Properties.Resources.AboutYou.ToUpper() };
 
             var header = new StackLayout 
             {
@@ -45,7 +45,7 @@ namespace EvreNix.Mobile.Pages
             };           
 
             // School Dropdown
-            _school = new ApwPicker { Title = _programService.IsLocal ? Resources.ChooseProgram : Resources.ChooseSchool };
+            _school = new ApwPicker { Title = _programService.IsLocal ? Properties.Resources.ChooseProgram : Properties.Resources.ChooseSchool };
             // The picker items are filled in Update, not here, so SchoolIndex points into whatever
             // list was last loaded.
             _school.SetBinding<RegistrationViewModel>(Picker.SelectedIndexProperty, m => m.SchoolIndex);          
@@ -59,7 +59,7 @@ namespace EvreNix.Mobile.Pages
             };
 
             // Name
-            var name = new ApwEntry { Placeholder = Resources.Name, Keyboard = Keyboards.Capitalize };
+            var name = new ApwEntry { Placeholder = Properties.Resources.Name, Keyboard = Keyboards.Capitalize };
             name.SetBinding<RegistrationViewModel>(Entry.TextProperty, m => m.Name);
             name.SetBinding<RegistrationViewModel>(VisualElement.IsEnabledProperty, m => m.IsEnabled);
 
@@ -73,7 +73,7 @@ namespace EvreNix.Mobile.Pages
             nameBoxView.SetBinding<RegistrationViewModel>(VisualElement.IsVisibleProperty, m => m.IsExpanded);
 
             // Email
-            var email = new ApwEntry { Placeholder = Resources.Email, Keyboard = Keyboard.Email };
+            var email = new ApwEntry { Placeholder = Properties.Resources.Email, Keyboard = Keyboard.Email };
             email.SetBinding<RegistrationViewModel>(Entry.TextProperty, m => m.Email);
             email.SetBinding<RegistrationViewModel>(VisualElement.IsEnabledProperty, m => m.IsEnabled);
 
@@ -86,7 +86,7 @@ namespace EvreNix.Mobile.Pages
             emailBoxView.SetBinding<RegistrationViewModel>(VisualElement.IsVisibleProperty, m => m.IsExpanded);
 
             // User Type
-            var usertype = new ApwPicker { Title = Resources.UserType };
+            var usertype = new ApwPicker { Title = Properties.Resources.UserType };
             // The role picker items are added before SelectedIndex is bound, so a stored
             // UserTypeIndex maps onto an existing item.
             foreach (string userType in ViewModel.UserTypes)
@@ -108,14 +108,14 @@ namespace EvreNix.Mobile.Pages
                 Spacing = 1,
             };
 
-            var join = new ApwButton { Text = Resources.JoinProgram.ToUpper(), Font = ResourceService.FontBold };
+            var join = new ApwButton { Text = Properties.Resources.JoinProgram.ToUpper(), Font = ResourceService.FontBold };
             join.SetBinding<RegistrationViewModel>(VisualElement.IsEnabledProperty, m => m.IsEnabled);
             join.Clicked += OnJoinClicked;
 
             // Privacy
             var privacyPolicy = new Label 
             { 
-                Text = Resources.PrivacyPolicy, 
+                Text = Properties.Resources.PrivacyPolicy, 
                 TextColor = ResourceService.TextColor, 
                 HorizontalOptions = LayoutOptions.Center,
                 FontSize = Device.GetNamedSize (NamedSize.Small, typeof(Label)),
@@ -156,7 +156,7 @@ namespace EvreNix.Mobile.Pages
 
             var loading = new ApwLabel(ResourceService.FontBold) { 
                 TextColor = Color.FromRgba(1, 1, 1, 0.7), 
-                Text = Resources.Loading, 
+                Text = Properties.Resources.Loading, 
                 HorizontalTextAlignment = TextAlignment.Center, 
                 VerticalTextAlignment = TextAlignment.Center, 
             };
@@ -256,7 +256,7 @@ namespace EvreNix.Mobile.Pages
                 // A WebException is shown as a no-connection message; any other exception shows
                 // its own message text.
                 if (e is WebException)
-                    message = Resources.ErrorNoConnection;
+                    message = Properties.Resources.ErrorNoConnection;
                 else
                     message = e.Message;
             }
@@ -273,7 +273,7 @@ namespace EvreNix.Mobile.Pages
 
             // The alert is shown only after the form is enabled again and the overlay hidden.
             if (!string.IsNullOrEmpty(message))
-                await DisplayAlert("", message, Resources.OK);
+                await DisplayAlert("", message, Properties.Resources.OK);
         }
 
         #endregion
@@ -360,7 +360,7 @@ namespace EvreNix.Mobile.Pages
                     else
                     {
                         // Server-side errors are shown one per line.
-                        await DisplayAlert("", string.Join(Environment.NewLine, result.Errors), Resources.OK);
+                        await DisplayAlert("", string.Join(Environment.NewLine, result.Errors), Properties.Resources.OK);
                     }
                 }
 
@@ -371,7 +371,7 @@ namespace EvreNix.Mobile.Pages
             }
             else
             {
-                await DisplayAlert("", ViewModel.Errors, Resources.OK);
+                await DisplayAlert("", ViewModel.Errors, Properties.Resources.OK);
             }
         }
 

@@ -86,10 +86,10 @@ namespace EvreNix.Mobile.ViewModels
                         var userTypeStr = userType.ToString();
                         switch (userType)
                         {
-                            case UserType.Yes:
+                            case UserType.Player:
                                 userTypeStr = Resources.Yes;
                                 break;
-                            case UserType.No:
+                            case UserType.Other:
                                 userTypeStr = Resources.No;
                                 break;
                         }

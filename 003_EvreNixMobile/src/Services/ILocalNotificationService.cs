@@ -1,0 +1,10 @@
+namespace EvreNix.Mobile.Services
+{
+    /// <summary>
+    /// Schedules the daily reminder on the platform.
+    /// </summary>
+    public interface ILocalNotificationService
+    {
+        void ScheduleNotification();
+    }
+}
