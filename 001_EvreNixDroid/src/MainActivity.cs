@@ -12,6 +12,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ILocalNotificationService = EvreNix.Mobile.Services.ILocalNotificationService;
 using Notification = EvreNix.Mobile.Services.Notification;
+using Application = Android.App.Application;
 
 namespace EvreNix.Droid
 {

@@ -23,7 +23,7 @@ namespace EvreNix.Mobile.Helpers
             public long QuotesStatus;
         }
 
-        public static string FilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "settings.json");
+        public static string FilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "settings.json");
 
         static Values Load()
         {
