@@ -211,9 +211,14 @@ namespace Android.App
         /// <summary>The installed app: its assembly, with its AndroidManifest.xml beside it.</summary>
         public static Assembly App { get; set; }
 
+        /// <summary>A phone just switched on, with nothing running and nothing set.</summary>
+        public static void PowerOn() => Current = new AndroidSystem();
+
+        /// <summary>A restart: alarms, notifications and the running app are gone, then the
+        /// receivers that ask for it hear BOOT_COMPLETED.</summary>
         public static void Boot()
         {
-            Current = new AndroidSystem();
+            PowerOn();
             Current.SendBroadcast(new Intent(Intent.ActionBootCompleted));
         }
 

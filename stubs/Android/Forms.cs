@@ -69,19 +69,18 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Sends Appearing or Disappearing to a page and the pages it shows.</summary>
         static void Appear(Page page, bool appear)
         {
-            var pages = new List<Page> { page };
+            // A page shown on the screen has its renderer, so its alerts can be shown.
+            page.IsPlatformEnabled = true;
+            if (appear)
+                page.SendAppearing();
+            else
+                page.SendDisappearing();
             if (page is NavigationPage navigation)
-                pages.Add(navigation.CurrentPage);
+                Appear(navigation.CurrentPage, appear);
             if (page is MasterDetailPage masterDetail)
-                pages.AddRange(new[] { masterDetail.Master, masterDetail.Detail });
-            foreach (var shown in pages)
             {
-                // A page shown on the screen has its renderer, so its alerts can be shown.
-                shown.IsPlatformEnabled = true;
-                if (appear)
-                    shown.SendAppearing();
-                else
-                    shown.SendDisappearing();
+                Appear(masterDetail.Master, appear);
+                Appear(masterDetail.Detail, appear);
             }
         }
 

@@ -22,6 +22,7 @@ namespace Stubs.Device
         /// <summary>Installs the app; the calling thread becomes the device's UI thread.</summary>
         public Device(Assembly app)
         {
+            AndroidSystem.PowerOn();
             AndroidSystem.App = app;
             _launcher = app.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Looper.MainLooper.Prepare();

@@ -15,7 +15,11 @@ namespace EvreNix.Mobile.Services
     /// </summary>
     public class WebApiService
     {
-        private readonly string _urlBase = "https://apiserver.example/api/";
+        /// <summary>
+        /// The address of the web API; the EVRENIX_API_URL environment variable points it
+        /// elsewhere, such as at the stand-in in stubs/WebApi.
+        /// </summary>
+        private readonly string _urlBase = Environment.GetEnvironmentVariable("EVRENIX_API_URL") ?? "https://apiserver.example/api/";
 
         private Task<TResponse> Do<TResponse>(string url)
         {
