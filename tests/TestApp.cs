@@ -17,6 +17,7 @@ namespace EvreNix.Tests
         {
             Settings.FilePath = Path.Combine(Path.GetTempPath(), "evrenix-" + Guid.NewGuid() + ".json");
             Xamarin.Forms.Forms.Init(null, null);
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
         }
 
         protected static Stubs.Device.Device NewDevice() => new Stubs.Device.Device(typeof(MainActivity).Assembly);
