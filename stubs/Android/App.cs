@@ -73,7 +73,6 @@ namespace Android.App
 
     public enum AlarmType
     {
-        RtcWakeup = 0,
         Rtc = 1,
     }
 
@@ -108,7 +107,6 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        UpdateCurrent = 0x08000000,
         CancelCurrent = 0x10000000,
     }
 

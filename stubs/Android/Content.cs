@@ -112,14 +112,10 @@ namespace Android.Content.PM
     {
         Multiple,
         SingleTop,
-        SingleTask,
-        SingleInstance,
     }
 
     public enum ScreenOrientation
     {
-        Unspecified = -1,
-        Landscape = 0,
         Portrait = 1,
     }
 }
