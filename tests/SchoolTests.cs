@@ -57,7 +57,7 @@ namespace EvreNix.Tests
             var programService = new ProgramService();
             programService.PreloadSchools();
             var page = new RegistrationPage(programService);
-            ((FormsApplicationActivity)AndroidSystem.Current.Activity).Application.MainPage.Navigation.PushModalAsync(page);
+            Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(page);
             device.Do("open");
             return page;
         }

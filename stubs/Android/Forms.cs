@@ -37,8 +37,6 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>The alerts shown so far, newest last.</summary>
         public List<string> Alerts { get; } = new List<string>();
 
-        public Application Application => _application;
-
         /// <summary>The page on the screen: the top modal page, else the main page.</summary>
         public Page CurrentPage => _modals.Count > 0 ? _modals[_modals.Count - 1] : _application?.MainPage;
 
