@@ -43,9 +43,10 @@ namespace EvreNix.Tests
             Environment.SetEnvironmentVariable("EVRENIX_API_URL", null);
         }
 
-        void StartServer()
+        void StartServer(int registerStatus = 200)
         {
             _app = SchoolServer.Create(new[] { "--urls", "http://127.0.0.1:" + _port }, out _server);
+            _app.Use((context, next) => registerStatus == 200 || context.Request.Path != "/api/user/register" ? next() : Task.Run(() => context.Response.StatusCode = registerStatus));
             Task.Run(() => _app.StartAsync()).Wait();
         }
 
@@ -67,7 +68,7 @@ namespace EvreNix.Tests
         {
             var device = NewDevice();
             var page = OpenSchoolPage(device);
-            Assert.Contains("Connection refused", ((FormsApplicationActivity)AndroidSystem.Current.Activity).Alerts.Single());
+            Assert.Equal("There is no connection to the server. Please try again later. [OK]", ((FormsApplicationActivity)AndroidSystem.Current.Activity).Alerts.Single());
             Assert.Equal(new[] { "No school" }, page.ViewModel.Schools.Select(s => s.Name));
 
             StartServer();
@@ -126,6 +127,17 @@ namespace EvreNix.Tests
             var result = Task.Run(() => new ProgramService().Register(model)).Result;
             Assert.False(result.Success);
             Assert.Equal(new[] { "The school does not exist.", "A name is required.", "An e-mail address is required." }, result.Errors);
+            Assert.Equal(0, Settings.UserId);
+
+            Task.Run(() => _app.StopAsync()).Wait();
+            StartServer(500);
+            device = NewDevice();
+            var page = OpenSchoolPage(device);
+            device.Do("pick Choose your school Northside School");
+            device.Do("type Name Ben");
+            device.Do("type E-mail ben@example.com");
+            Assert.Contains("alert: Response status code does not indicate success: 500", device.Do("tap JOIN THE PROGRAM"));
+            Assert.True(page.ViewModel.IsEnabled && !page.ViewModel.IsBusy);
             Assert.Equal(0, Settings.UserId);
         }
 

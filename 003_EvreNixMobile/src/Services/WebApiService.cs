@@ -33,17 +33,27 @@ namespace EvreNix.Mobile.Services
             var uri = new Uri(_urlBase + url);
             HttpResponseMessage msg;
 
-            if (request == null)
+            try
             {
-                msg = await client.GetAsync(uri);
+                if (request == null)
+                {
+                    msg = await client.GetAsync(uri);
+                }
+                else
+                {
+                    var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8,
+                                                    "application/json");
+                    msg = await client.PostAsync(uri, content);
+                }
             }
-            else
+            catch (HttpRequestException e)
             {
-                var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8,
-                                                "application/json");
-                msg = await client.PostAsync(uri, content);
+                // The server could not be reached: callers show a WebException as no connection.
+                throw new WebException(e.Message, e);
             }
 
+            // An error status fails the call instead of its body being read as TResponse.
+            msg.EnsureSuccessStatusCode();
 
             // Reads the body once as a string and drops it, then reads it again as a stream for
             // deserialising.
@@ -51,8 +61,7 @@ namespace EvreNix.Mobile.Services
 
             var responseStream = await msg.Content.ReadAsStreamAsync();
 
-            // Deserialising runs off the calling thread; the HTTP status is never checked, so an
-            // error body is parsed as TResponse too.
+            // Deserialising runs off the calling thread.
             return await Task.Factory.StartNew(() => GetResponseFromStream<TResponse>(responseStream));
         }
 
