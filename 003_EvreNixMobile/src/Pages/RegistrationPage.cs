@@ -6,6 +6,7 @@ using EvreNix.Mobile.Services;
 using EvreNix.Mobile.ViewModels;
 using Xamarin.Forms;
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
 
@@ -339,7 +340,17 @@ namespace EvreNix.Mobile.Pages
                 }
                 else
                 {
-                    RegistrationResult result = await _programService.Register(ViewModel);
+                    RegistrationResult result;
+                    try
+                    {
+                        result = await _programService.Register(ViewModel);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failure that Register did not turn into a result is shown as one, the way
+                        // Update shows it.
+                        result = new RegistrationResult { Errors = new List<string> { ex is WebException ? Properties.Resources.ErrorNoConnection : ex.Message } };
+                    }
 
                     if (result.Success)
                     {
