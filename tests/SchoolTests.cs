@@ -46,7 +46,13 @@ namespace EvreNix.Tests
         void StartServer(int registerStatus = 200)
         {
             _app = SchoolServer.Create(new[] { "--urls", "http://127.0.0.1:" + _port }, out _server);
-            _app.Use((context, next) => registerStatus == 200 || context.Request.Path != "/api/user/register" ? next() : Task.Run(() => context.Response.StatusCode = registerStatus));
+            _app.Use((context, next) =>
+            {
+                if (registerStatus == 200 || context.Request.Path != "/api/user/register")
+                    return next();
+                context.Response.StatusCode = registerStatus;
+                return Task.CompletedTask;
+            });
             Task.Run(() => _app.StartAsync()).Wait();
         }
 
