@@ -85,11 +85,11 @@ namespace EvreNix.Mobile.Pages
 
 					var header = new Label { BackgroundColor = _semiTransparentBgr };
 
-					var titleCategory = new ApwLabel(ResourceService.FontSmall);
-					titleCategory.SetBinding<QuoteViewModel>(Label.TextProperty, m => m.Author);
+					var author = new ApwLabel(ResourceService.FontSmall);
+					author.SetBinding<QuoteViewModel>(Label.TextProperty, m => m.Author);
 
-					var titleNumber = new ApwLabel(ResourceService.FontBoldSmall);
-					titleNumber.SetBinding<QuoteViewModel>(Label.TextProperty, m => m.Position);
+					var position = new ApwLabel(ResourceService.FontBoldSmall);
+					position.SetBinding<QuoteViewModel>(Label.TextProperty, m => m.Position);
 
 					var share = new Image { Source = ResourceService.ShareIcon };
 					var shareCont = new ContentView { Content = share, Padding = new Thickness(Device.OnPlatform(20, 10, 10), 10, 10, 10) };
@@ -164,8 +164,8 @@ namespace EvreNix.Mobile.Pages
 								{
 									{ image, new Rectangle(0,0, width, height) },
 									{ header, new Rectangle(0,0, width, _headerHeight) },
-									{ titleCategory, new Rectangle(20,6, width- 50, 20) },
-									{ titleNumber, new Rectangle(20,26, width-50, 20) },
+									{ author, new Rectangle(20,6, width- 50, 20) },
+									{ position, new Rectangle(20,26, width-50, 20) },
 									{ shareCont, new Rectangle(width-50, 0, 50, 50) },
 									{ layoutWithContent, new Rectangle(0,_headerHeight, width, height-_headerHeight) }
 								}

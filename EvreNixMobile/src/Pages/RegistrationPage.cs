@@ -148,8 +148,8 @@ namespace EvreNix.Mobile.Pages
             var loader = new AbsoluteLayout { BackgroundColor = Color.FromRgba(0, 0, 0, 0.2) };
             loader.SetBinding<RegistrationViewModel>(VisualElement.IsVisibleProperty, m => m.IsBusy);
 
-            var table = new Frame { BackgroundColor = Color.FromRgba(0, 0, 0, 0.7) };
-            table.SetBinding<RegistrationViewModel>(VisualElement.IsVisibleProperty, m => m.IsBusy);
+            var frame = new Frame { BackgroundColor = Color.FromRgba(0, 0, 0, 0.7) };
+            frame.SetBinding<RegistrationViewModel>(VisualElement.IsVisibleProperty, m => m.IsBusy);
 
             var indicator = new ActivityIndicator { Color = Color.FromRgba(1, 1, 1, 1F) };
             indicator.SetBinding<RegistrationViewModel>(VisualElement.IsVisibleProperty, m => m.IsBusy);
@@ -173,7 +173,7 @@ namespace EvreNix.Mobile.Pages
             // The 96x96 frame is centred; for example, width 320 puts its left edge at 320/2 - 48
             // = 112. The spinner sits 32 above centre and the label 8 below it, both inside the
             // frame.
-            loader.Children.Add(table, new Rectangle(left + width / 2 - 48, top + height / 2 - 48, 96.0, 96.0));
+            loader.Children.Add(frame, new Rectangle(left + width / 2 - 48, top + height / 2 - 48, 96.0, 96.0));
             loader.Children.Add(indicator, new Rectangle(left + width / 2 - 20, top + height / 2 - 32, 40.0, 40.0));
             loader.Children.Add(loading, new Rectangle(left + width / 2 - 48, top + height / 2 + 8, 96.0, 24.0));
 

@@ -232,14 +232,14 @@ namespace EvreNix.Mobile.Services
 
         public async Task<RegistrationResult> Register(RegistrationViewModel model)
         {
-            var training = new Registration 
+            var registration = new Registration 
             { 
                 SchoolId = model.SchoolId, 
                 UserType = model.UserType, 
                 Name = model.Name, 
                 Email = model.Email 
             };
-            var result = await _webApiService.Register(training);
+            var result = await _webApiService.Register(registration);
             // Settings are saved and reminders scheduled only on success. On failure the result is
             // returned untouched and nothing local changes.
             if (result.Success)
