@@ -204,7 +204,7 @@ namespace EvreNix.Mobile.Pages
         /// <summary>
         /// Vertical padding is 8 on two platforms and 1 on the third.
         /// </summary>
-        Thickness _padding = new Thickness(20, (double)Device.OnPlatform(8, 8, 1));
+        Thickness _padding = new Thickness(20, Device.OnPlatform(8, 8, 1));
 
         readonly IProgramService _programService;
 

@@ -127,16 +127,16 @@ namespace EvreNix.Mobile.Services
         /// Lazy builds each image source once, on first use, and every page then shares that
         /// instance.
         /// </summary>
-        private static Lazy<FileImageSource> logo = new Lazy<FileImageSource>(() => (FileImageSource)(DeviceRoot + "Logo_Medium.png"));
-        private static Lazy<FileImageSource> logoReg = new Lazy<FileImageSource>(() => (FileImageSource)(DeviceRoot + "Logo_signup.png"));
-        private static Lazy<FileImageSource> shareIcon = new Lazy<FileImageSource>(() => (FileImageSource)(DeviceRoot + "share.png"));
-        private static Lazy<FileImageSource> locked = new Lazy<FileImageSource>(() => (FileImageSource)(DeviceRoot + "lock.png"));
-        private static Lazy<FileImageSource> unlocked = new Lazy<FileImageSource>(() => (FileImageSource)(DeviceRoot + "unlock.png"));
-        private static Lazy<FileImageSource> menu = new Lazy<FileImageSource>(() => (FileImageSource)(DeviceRoot + "sidedrawer.png"));
+        private static Lazy<FileImageSource> logo = new Lazy<FileImageSource>(() => DeviceRoot + "Logo_Medium.png");
+        private static Lazy<FileImageSource> logoReg = new Lazy<FileImageSource>(() => DeviceRoot + "Logo_signup.png");
+        private static Lazy<FileImageSource> shareIcon = new Lazy<FileImageSource>(() => DeviceRoot + "share.png");
+        private static Lazy<FileImageSource> locked = new Lazy<FileImageSource>(() => DeviceRoot + "lock.png");
+        private static Lazy<FileImageSource> unlocked = new Lazy<FileImageSource>(() => DeviceRoot + "unlock.png");
+        private static Lazy<FileImageSource> menu = new Lazy<FileImageSource>(() => DeviceRoot + "sidedrawer.png");
         /// <summary>
         /// Windows Phone toolkit path; MenuIcon hands it out on that platform only.
         /// </summary>
-        private static Lazy<FileImageSource> menuIcon = new Lazy<FileImageSource>(() => (FileImageSource)("Toolkit.Content\\ApplicationBar.Select.png"));
+        private static Lazy<FileImageSource> menuIcon = new Lazy<FileImageSource>(() => "Toolkit.Content\\ApplicationBar.Select.png");
 
 
         public static FileImageSource Logo
