@@ -92,13 +92,11 @@ namespace EvreNix.Mobile.Pages
             _menu.SetBinding<MenuViewModel>(ListView.SelectedItemProperty, m => m.SelectedMenuItem, BindingMode.TwoWay);
             _menu.ItemTapped += OnItemTapped;
 
-            var ourLayout = new StackLayout
+            Content = new StackLayout
             {
                 Children = { _menu },
                 Padding = new Thickness(0, ResourceService.TopPadding, 0, 0),
             };
-
-            Content = ourLayout;
         }
 
         protected override void OnAppearing()

@@ -215,8 +215,7 @@ namespace EvreNix.Mobile.Services
         public List<School> GetDefaultSchools()
         {
             var schools = new List<School>();
-            var first = new School { Id = 0, Name = Resources.NoSchool };
-            schools.Add(first);
+            schools.Add(new School { Id = 0, Name = Resources.NoSchool });
             return schools;
         }
 
