@@ -41,7 +41,7 @@ namespace EvreNix.Droid
 		{
             base.OnStart();
             ActionBar.Hide();
-			MessagingCenter.Send<object>(this, "QuoteUnlocked");
+			MessagingCenter.Send<object>(this, App.QuoteUnlockedMsg);
             // Opening the app clears the reminder that led to it.
             NotificationReceiver.DismissNotification();
 		}
@@ -50,7 +50,7 @@ namespace EvreNix.Droid
 		{
 			base.OnNewIntent(intent);
 
-			MessagingCenter.Send<object, int>(this, "CategoryChanged", global::EvreNix.Mobile.App.ProgramService.GetLastUnlockedCategoryId());
+			MessagingCenter.Send<object, int>(this, App.CategoryChangedMsg, global::EvreNix.Mobile.App.ProgramService.GetLastUnlockedCategoryId());
 		}
 
 		public override void OnBackPressed()
@@ -139,7 +139,7 @@ namespace EvreNix.Droid
             // Queues the next day's reminder from here, so the chain continues without the app
             // being opened.
             new AndroidLocalNotificationService().ScheduleNotification();
-            MessagingCenter.Send<object>(this, "QuoteUnlocked");
+            MessagingCenter.Send<object>(this, App.QuoteUnlockedMsg);
         }
 
         public static void DismissNotification()

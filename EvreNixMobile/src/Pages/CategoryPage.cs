@@ -215,12 +215,12 @@ namespace EvreNix.Mobile.Pages
 
 			// Subscriptions are added here and removed in OnDisappearing, so each appearance
 			// registers exactly one handler per message.
-			MessagingCenter.Subscribe<object, int>(this, "CategoryChanged", (sender, categoryId) =>
+			MessagingCenter.Subscribe<object, int>(this, App.CategoryChangedMsg, (sender, categoryId) =>
 			 {
 				 ViewModel.Update(categoryId);
 			 });
 
-			MessagingCenter.Subscribe<object>(this, "QuoteUnlocked", sender =>
+			MessagingCenter.Subscribe<object>(this, App.QuoteUnlockedMsg, sender =>
 			 {
 				 // QuoteUnlocked may arrive off the UI thread, so the refresh is marshalled to the
 				 // main thread.
@@ -235,8 +235,8 @@ namespace EvreNix.Mobile.Pages
 			base.OnDisappearing();
 			// The message names and argument types must match the Subscribe calls exactly, or the
 			// handlers stay registered.
-			MessagingCenter.Unsubscribe<object, int>(this, "CategoryChanged");
-			MessagingCenter.Unsubscribe<object>(this, "QuoteUnlocked");
+			MessagingCenter.Unsubscribe<object, int>(this, App.CategoryChangedMsg);
+			MessagingCenter.Unsubscribe<object>(this, App.QuoteUnlockedMsg);
 		}
 		void OnCategoryClicked(object o)
 		{

@@ -57,7 +57,7 @@ namespace EvreNix.Mobile.Pages
 
             // Subscribed on every appearance and removed on disappearance, so one handler is live
             // at a time.
-            MessagingCenter.Subscribe<object>(this, "QuoteUnlocked", sender => Device.BeginInvokeOnMainThread(() =>
+            MessagingCenter.Subscribe<object>(this, App.QuoteUnlockedMsg, sender => Device.BeginInvokeOnMainThread(() =>
             {
                 // The message alone is not enough: the page moves on only once a category with a
                 // positive id is unlocked.
@@ -73,7 +73,7 @@ namespace EvreNix.Mobile.Pages
         }
         private void UnSubscribeFromMessages()
         {
-            MessagingCenter.Unsubscribe<object>(this, "QuoteUnlocked");
+            MessagingCenter.Unsubscribe<object>(this, App.QuoteUnlockedMsg);
         }
         protected override void OnDisappearing()
         {

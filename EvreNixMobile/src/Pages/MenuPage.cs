@@ -113,7 +113,7 @@ namespace EvreNix.Mobile.Pages
 
             // The subscription is made on every appearance and removed in OnDisappearing, so
             // refreshes triggered by unlocked quotes only happen while the menu is showing.
-            MessagingCenter.Subscribe<object>(this, "QuoteUnlocked", sender =>
+            MessagingCenter.Subscribe<object>(this, App.QuoteUnlockedMsg, sender =>
             {
                 // The message can arrive from a background thread, and bound collections must be
                 // updated on the UI thread.
@@ -127,7 +127,7 @@ namespace EvreNix.Mobile.Pages
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            MessagingCenter.Unsubscribe<object>(this, "QuoteUnlocked");
+            MessagingCenter.Unsubscribe<object>(this, App.QuoteUnlockedMsg);
         }
 
         private void OnItemTapped(object sender, ItemTappedEventArgs e)

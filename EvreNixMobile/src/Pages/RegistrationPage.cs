@@ -292,7 +292,7 @@ namespace EvreNix.Mobile.Pages
 
             // Subscribed on every appearance and removed on disappearing, so at most one handler
             // is active for this page.
-            MessagingCenter.Subscribe<object>(this, "QuoteUnlocked", async sender =>
+            MessagingCenter.Subscribe<object>(this, App.QuoteUnlockedMsg, async sender =>
             {
                 // Get applicable schools IF an error has been encountered 
                 if (_errorEncountered)
@@ -336,7 +336,7 @@ namespace EvreNix.Mobile.Pages
                     await Navigation.PushModalAsync(new CategoryMasterPage(_programService));
                     // Here the message is sent after the navigation; in the registered path below
                     // it is sent before.
-                    MessagingCenter.Send<object>(this, "QuoteUnlocked");
+                    MessagingCenter.Send<object>(this, App.QuoteUnlockedMsg);
                 }
                 else
                 {
@@ -359,7 +359,7 @@ namespace EvreNix.Mobile.Pages
                         if (DateTime.Now >= result.ProgramStartDate)
                         {
                             UnSubscribeFromMessages();
-                            MessagingCenter.Send<object>(this, "QuoteUnlocked");
+                            MessagingCenter.Send<object>(this, App.QuoteUnlockedMsg);
                             await Navigation.PushModalAsync(new CategoryMasterPage(_programService));
                         }
                         else
@@ -392,7 +392,7 @@ namespace EvreNix.Mobile.Pages
 
         void UnSubscribeFromMessages()
         {
-            MessagingCenter.Unsubscribe<object>(this, "QuoteUnlocked");
+            MessagingCenter.Unsubscribe<object>(this, App.QuoteUnlockedMsg);
         }
 
         #endregion
