@@ -19,35 +19,33 @@ namespace EvreNix.Mobile.Pages
             _programService = programService;
 
             NavigationPage.SetHasNavigationBar(this, false);
-                // Indented one level deeper than the lines around it, yet still part of the
-                // constructor body.
-                BackgroundImage = ResourceService.BackgroundImageName;
-                Content = new StackLayout
-                {
-                    Children =
-                        {
-                            new Image
-                                {
-                                    Source = ResourceService.LogoReg,
-                                    HorizontalOptions = LayoutOptions.Center,
-                                },
-                            new ContentView
-                                {
-                                    Padding = 30,
-                                },
+            BackgroundImage = ResourceService.BackgroundImageName;
+            Content = new StackLayout
+            {
+                Children =
+                    {
+                        new Image
+                            {
+                                Source = ResourceService.LogoReg,
+                                HorizontalOptions = LayoutOptions.Center,
+                            },
+                        new ContentView
+                            {
+                                Padding = 30,
+                            },
 
-                            new ApwLabel(ResourceService.FontBold)	{ HorizontalOptions = LayoutOptions.Center,  Text = string.Format(Properties.Resources.Welcome, Settings.Name) },
+                        new ApwLabel(ResourceService.FontBold)	{ HorizontalOptions = LayoutOptions.Center,  Text = string.Format(Properties.Resources.Welcome, Settings.Name) },
 
-                            new ApwLabel	{ HorizontalOptions = LayoutOptions.Center,  Text = Properties.Resources.Notice1},
-                            new ApwLabel	{ HorizontalOptions = LayoutOptions.Center, Text = Properties.Resources.Notice2 },
-                            new ApwLabel	{ HorizontalOptions = LayoutOptions.Center, Text = Properties.Resources.Notice3 },
+                        new ApwLabel	{ HorizontalOptions = LayoutOptions.Center,  Text = Properties.Resources.Notice1},
+                        new ApwLabel	{ HorizontalOptions = LayoutOptions.Center, Text = Properties.Resources.Notice2 },
+                        new ApwLabel	{ HorizontalOptions = LayoutOptions.Center, Text = Properties.Resources.Notice3 },
 
-                            new ApwLabel	{HorizontalOptions = LayoutOptions.Center, Text = Settings.StartDate.ToString("D")},
-                        },
-                    Padding = new Thickness(40, 50, 40, 0),
-                    Spacing = 0,
-                    HorizontalOptions = LayoutOptions.CenterAndExpand,   
-                };
+                        new ApwLabel	{HorizontalOptions = LayoutOptions.Center, Text = Settings.StartDate.ToString("D")},
+                    },
+                Padding = new Thickness(40, 50, 40, 0),
+                Spacing = 0,
+                HorizontalOptions = LayoutOptions.CenterAndExpand,   
+            };
 
         }
 
